@@ -1,0 +1,7 @@
+namespace MIR
+{
+    public partial class CerrarSesion
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

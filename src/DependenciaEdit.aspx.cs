@@ -1,0 +1,43 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Entities;
+using Entities.DTO;
+using Exceptions;
+using Newtonsoft.Json;
+
+using System.Web.Services;
+using LoggerL;
+
+namespace MIR
+{
+    public partial class DependenciaEdit : WebBase
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+
+        [WebMethod]
+        public static string Guardar(DependenciaDTO item)
+        {
+            string error = string.Empty;
+            BL.Dependencias blDependencia = new BL.Dependencias();
+            try
+            {
+                blDependencia.Guardar(item);
+            }
+            catch (DependenciaException dex)
+            {
+                error = dex.Message;
+            }
+            catch (Exception ex)
+            {
+                error = "Ocurrió un error, intente de nuevo";
+            }
+
+            return JsonConvert.SerializeObject(new { Mensaje = error });
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Web;
+using System.Reflection;
+using Entities.Enums;
+
+namespace MIR.Helpers
+{
+    public class EnumHelper
+    {
+        public static string GetStringValue(Enum value)
+        {
+            string output = null;
+
+            var StringAttributes = value.GetType().GetField(value.ToString())
+                    .GetCustomAttributes(typeof (StringValueAttribute), false) as StringValueAttribute[];
+
+            if (StringAttributes.Length > 0)
+            {
+                output = StringAttributes[0].Value;
+            }
+            return output;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using MIR;
+
+namespace MIR
+{
+    public partial class UsuarioList : WebBase
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            
+
+
+        }
+    }
+}

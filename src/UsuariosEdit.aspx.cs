@@ -1,0 +1,62 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using MIR;
+using Entities;
+using BL;
+using Newtonsoft.Json;
+using Exceptions;
+using Entities.DTO;
+using System.Data.Entity.Validation;
+
+namespace MIR
+{
+    public partial class UsuariosEdit : WebBase
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+
+        [System.Web.Services.WebMethod]
+        public static string Guardar(UsuarioDTO usuario)
+        {
+            var bl = new Usuarios();
+
+            string mensaje = "";
+
+            try
+            {
+                bl.Save(usuario);
+            }
+            catch (UsuarioException ex)
+            {
+                new LoggerL.Logger().Error(ex);
+                 mensaje = ex.Message;
+            }
+            catch (DbEntityValidationException ex)
+            {
+                Exception raise = ex;
+                foreach (var validationErrors in ex.EntityValidationErrors)
+                {
+                    foreach (var validationError in validationErrors.ValidationErrors)
+                    {
+                        var erroMessage  = (string.Format("{0}:{1}", validationErrors.Entry.Entity.ToString(), validationError.ErrorMessage));
+                        // raise a new exception nesting
+                        // the current instance as InnerException
+                        raise = new InvalidOperationException(erroMessage, raise);
+                    }
+                }
+                throw raise;
+            }
+            catch (Exception ex)
+            {
+                new LoggerL.Logger().Error(ex);
+                mensaje = "Ocurrió un error, intente de nuevo";
+            }
+
+            return JsonConvert.SerializeObject(mensaje);
+        }
+
+    }
+}
