@@ -5,9 +5,9 @@ using Entities.Enums;
 
 namespace MIR.Helpers
 {
-    public class EnumHelper
+    public static class EnumHelper
     {
-        public static string GetStringValue(Enum value)
+        public static string GetStringValue(this Enum value)
         {
             string output = null;
 
