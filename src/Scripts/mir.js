@@ -7,6 +7,9 @@
  *  subir(files, token)  sube los archivos (un FileList o arreglo de File) a Handlers/Subir.ashx, que los guarda en
  *      DocumentosTMP/{token}/; sin token crea uno. Resuelve con {token, listFiles: [[nombre], ...]}, lo que piden
  *      los Guardar que reciben (token, listFiles).
+ *  formulario(f)  los campos con name del formulario f como objeto: checkbox -> bool, type=number o select con
+ *      data-numero -> Number; los vacíos se omiten. llenar(f, objeto) pone los valores del objeto en esos campos.
+ *  opciones(select, lista, valor, texto)  agrega un <option> por elemento de la lista. param(n)  ?n= de la dirección.
  *  Un error HTTP rechaza la Promise con un Error cuyo mensaje es el estado. */
 (function (w) {
     function json(r) {
@@ -39,4 +42,23 @@
                 return { token: r.token, listFiles: r.archivos.map(function (n) { return [n]; }) };
             });
     };
+    w.formulario = function (f) {
+        var o = {};
+        Array.prototype.forEach.call(f.elements, function (c) {
+            if (!c.name || (c.value === '' && c.type !== 'checkbox')) return;
+            o[c.name] = c.type === 'checkbox' ? c.checked : (c.type === 'number' || 'numero' in c.dataset) ? Number(c.value) : c.value;
+        });
+        return o;
+    };
+    w.llenar = function (f, o) {
+        for (var k in o) {
+            var c = f.elements[k];
+            if (c && c.type === 'checkbox') c.checked = !!o[k];
+            else if (c) c.value = o[k] == null ? '' : o[k];
+        }
+    };
+    w.opciones = function (select, lista, valor, texto) {
+        lista.forEach(function (x) { select.add(new Option(x[texto], x[valor])); });
+    };
+    w.param = function (n) { return new URLSearchParams(location.search).get(n); };
 })(window);
