@@ -48,6 +48,31 @@ public class Mir
         return r.Headers.Location.ToString();
     }
 
+    /// <summary>Crea un usuario por UsuariosEdit.aspx y devuelve su login (la contraseña es "clave") y su código.</summary>
+    public async Task<(string Login, short Codigo)> NuevoUsuario(string nombre = "Prueba")
+    {
+        var login = "u" + Guid.NewGuid().ToString("N")[..10];
+        var r = await Llamar("UsuariosEdit.aspx", "Guardar", new { usuario = new { Nombre = nombre, Login = login, Password = "clave" } });
+        Assert.Equal("", r.GetString());
+        return (login, short.Parse(Sql("SELECT codigo FROM usuario WHERE login = :'v0'", login)));
+    }
+
+    /// <summary>Una consulta directa a la base del sitio (psql), para lo que ninguna página muestra;
+    /// los valores van como variables de psql :'v0', :'v1'...</summary>
+    public static string Sql(string consulta, params string[] valores)
+    {
+        var psi = new System.Diagnostics.ProcessStartInfo("psql", ["-h", "127.0.0.1", "-U", "mir", "-d", "mir", "-tA", "-v", "ON_ERROR_STOP=1",
+            .. valores.SelectMany((v, i) => new[] { "-v", "v" + i + "=" + v })]) { RedirectStandardInput = true, RedirectStandardOutput = true };
+        psi.Environment["PGPASSWORD"] = "mir";
+        using var p = System.Diagnostics.Process.Start(psi);
+        p.StandardInput.WriteLine(consulta + ";");
+        p.StandardInput.Close();
+        var salida = p.StandardOutput.ReadToEnd().Trim();
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+        return salida;
+    }
+
     public static async Task<JsonElement> Json(HttpResponseMessage r)
     {
         var texto = await r.Content.ReadAsStringAsync();
