@@ -1,6 +1,9 @@
 using System.Net;
 using System.Text;
 
+// Las pruebas comparten el sitio y su base (la UMR es una sola): corren una tras otra.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MIR.Tests;
 
 /// <summary>Un navegador de MIR con su sesión (cookies); no sigue redirecciones.
