@@ -91,7 +91,7 @@ namespace MIR
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             AIRDTO air = srv.ObtenerPorAIRID(item.Codigo, x => new AIRDTO { Anteproyecto = x.Anteproyecto });
 
-            if (Dependencialogueada.Codigo != air.Anteproyecto.CodigoDependencia)
+            if (air != null && (Dependencialogueada == null || Dependencialogueada.Codigo != air.Anteproyecto.CodigoDependencia))
                 return JsonConvert.SerializeObject(new { msj = "Solo el Enlace de esta Dependencia tiene permiso de realizar esta acción" });
 
             try

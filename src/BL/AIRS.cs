@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Entities;
 using Entities.DTO;
+using Entities.Enums;
 using Exceptions;
 
 namespace BL
@@ -20,6 +21,8 @@ namespace BL
         {
             if (item.CodigoAnteproyecto == 0)
                 throw new AIRException("Seleccione el anteproyecto");
+            if (!Enum.IsDefined(typeof(AIREstatus), item.Estatus))
+                throw new AIRException("Seleccione el estatus del AIR");
 
             var air = Datos.Copiar<AIR>(item);
             if (item.Codigo == 0)
