@@ -1,7 +1,7 @@
 <%@ Page Title="Usuario" Language="C#" MasterPageFile="~/MasterPage.Master" AutoEventWireup="true" CodeBehind="UsuariosEdit.aspx.cs" Inherits="MIR.UsuariosEdit" %>
 <asp:Content ContentPlaceHolderID="body" runat="server">
     <h2>Nuevo usuario</h2>
-    <form id="usuario" style="max-width:24em">
+    <form id="nuevo" style="max-width:24em">
         <label>Nombre <input name="Nombre" required /></label>
         <label>Apellido paterno <input name="ApellidoPaterno" /></label>
         <label>Apellido materno <input name="ApellidoMaterno" /></label>
@@ -13,7 +13,7 @@
 </asp:Content>
 <asp:Content ContentPlaceHolderID="scripts" runat="server">
     <script>
-        document.getElementById('usuario').addEventListener('submit', function (e) {
+        document.getElementById('nuevo').addEventListener('submit', function (e) {
             e.preventDefault();
             var f = e.target, usuario = {};
             Array.prototype.forEach.call(f.elements, function (c) { if (c.name) usuario[c.name] = c.value; });
