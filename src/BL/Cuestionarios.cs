@@ -23,7 +23,12 @@ namespace BL
             if (!Enum.IsDefined(typeof(TipoAccionEnum), item.TipoAccion))
                 throw new CalculadoraImpactoException("Seleccione el tipo de acción");
 
-            return Datos.Insertar(Datos.Copiar<CalculadoraImpacto>(item));
+            var calculo = Datos.Copiar<CalculadoraImpacto>(item);
+            if (item.Codigo == 0)
+                return Datos.Insertar(calculo);
+            if (Datos.Actualizar(calculo) == 0)
+                throw new CalculadoraImpactoException("El cálculo no existe");
+            return item.Codigo;
         }
     }
 
@@ -40,7 +45,10 @@ namespace BL
             else if (Datos.Actualizar(exencion, "pregunta1", "pregunta2", "publicacion") == 0)
                 throw new ExencionException("La exención no existe");
 
-            Datos.InsertarArchivos<ArchivoExencion>(item.Archivos, "CodigoExencion", exencion.Codigo);
+            // ObtenerExencion los devuelve por nombre: uno sin contenido no se guarda y uno del mismo nombre se reemplaza.
+            var archivos = (item.Archivos ?? new List<ArchivoExencionDTO>()).Where(a => a.Archivo != null).ToList();
+            Datos.Ejecutar("DELETE FROM archivoexencion WHERE codigoexencion = @p0 AND archivonombre = ANY(@p1)", exencion.Codigo, archivos.Select(a => a.ArchivoNombre).ToArray());
+            Datos.InsertarArchivos<ArchivoExencion>(archivos, "CodigoExencion", exencion.Codigo);
             return exencion.Codigo;
         }
 
@@ -99,7 +107,10 @@ namespace BL
             else if (Datos.Actualizar(respuesta) == 0)
                 throw new EmergenciaException("La respuesta no existe");
 
-            Datos.InsertarArchivos<ArchivoEmergencia>(item.Archivos, "CodigoRespuestaEmergencia", respuesta.Codigo);
+            // Como en Exenciones.Guardar: ObtenerRespuestasEmergencia los devuelve por nombre.
+            var archivos = (item.Archivos ?? new List<ArchivoEmergenciaDTO>()).Where(a => a.Archivo != null).ToList();
+            Datos.Ejecutar("DELETE FROM archivoemergencia WHERE codigorespuestaemergencia = @p0 AND archivonombre = ANY(@p1)", respuesta.Codigo, archivos.Select(a => a.ArchivoNombre).ToArray());
+            Datos.InsertarArchivos<ArchivoEmergencia>(archivos, "CodigoRespuestaEmergencia", respuesta.Codigo);
             return respuesta.Codigo;
         }
 
