@@ -62,6 +62,7 @@ CONF
 case "${1:-start}" in
   stop) stop ;;
   test) start || { stop; exit 1; }
-        MIR_URL=$URL dotnet test "$ROOT/tests/MIR.Tests"; s=$?; stop; exit $s ;;
+        MIR_URL=$URL dotnet test "$ROOT/tests/MIR.Tests" | tee "$RUN/test.log"; s=${PIPESTATUS[0]}; stop
+        sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' "$RUN/test.log"; exit $s ;;
   *) start ;;
 esac
