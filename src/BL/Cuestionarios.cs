@@ -45,10 +45,8 @@ namespace BL
             else if (Datos.Actualizar(exencion, "pregunta1", "pregunta2", "publicacion") == 0)
                 throw new ExencionException("La exención no existe");
 
-            // ObtenerExencion los devuelve por nombre: uno sin contenido no se guarda y uno del mismo nombre se reemplaza.
-            var archivos = (item.Archivos ?? new List<ArchivoExencionDTO>()).Where(a => a.Archivo != null).ToList();
-            Datos.Ejecutar("DELETE FROM archivoexencion WHERE codigoexencion = @p0 AND archivonombre = ANY(@p1)", exencion.Codigo, archivos.Select(a => a.ArchivoNombre).ToArray());
-            Datos.InsertarArchivos<ArchivoExencion>(archivos, "CodigoExencion", exencion.Codigo);
+            // ObtenerExencion los devuelve por nombre.
+            Datos.ReemplazarArchivos<ArchivoExencion>(item.Archivos, "CodigoExencion", exencion.Codigo);
             return exencion.Codigo;
         }
 
@@ -107,10 +105,8 @@ namespace BL
             else if (Datos.Actualizar(respuesta) == 0)
                 throw new EmergenciaException("La respuesta no existe");
 
-            // Como en Exenciones.Guardar: ObtenerRespuestasEmergencia los devuelve por nombre.
-            var archivos = (item.Archivos ?? new List<ArchivoEmergenciaDTO>()).Where(a => a.Archivo != null).ToList();
-            Datos.Ejecutar("DELETE FROM archivoemergencia WHERE codigorespuestaemergencia = @p0 AND archivonombre = ANY(@p1)", respuesta.Codigo, archivos.Select(a => a.ArchivoNombre).ToArray());
-            Datos.InsertarArchivos<ArchivoEmergencia>(archivos, "CodigoRespuestaEmergencia", respuesta.Codigo);
+            // ObtenerRespuestasEmergencia los devuelve por nombre.
+            Datos.ReemplazarArchivos<ArchivoEmergencia>(item.Archivos, "CodigoRespuestaEmergencia", respuesta.Codigo);
             return respuesta.Codigo;
         }
 

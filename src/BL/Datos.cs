@@ -40,12 +40,16 @@ namespace BL
                 conexion.Open();
                 using (var lector = Comando(conexion, sql, valores).ExecuteReader())
                 {
+                    // La propiedad de cada columna se busca una vez, no en cada fila.
+                    var columnas = Enumerable.Range(0, lector.FieldCount)
+                        .Select(i => propiedades.FirstOrDefault(p => string.Equals(p.Name, lector.GetName(i), StringComparison.OrdinalIgnoreCase)))
+                        .ToArray();
                     while (lector.Read())
                     {
                         var fila = new T();
-                        for (int i = 0; i < lector.FieldCount; i++)
+                        for (int i = 0; i < columnas.Length; i++)
                         {
-                            var propiedad = propiedades.FirstOrDefault(p => string.Equals(p.Name, lector.GetName(i), StringComparison.OrdinalIgnoreCase));
+                            var propiedad = columnas[i];
                             if (propiedad == null || lector.IsDBNull(i))
                                 continue;
                             var tipo = Nullable.GetUnderlyingType(propiedad.PropertyType) ?? propiedad.PropertyType;
@@ -145,6 +149,20 @@ namespace BL
                 typeof(T).GetProperty(llave).SetValue(fila, codigo);
                 Insertar(fila);
             }
+        }
+
+        /// <summary>
+        /// Como InsertarArchivos, para los dueños cuyos archivos se leen por nombre: uno sin contenido no se
+        /// guarda y uno con el nombre de otro ya guardado lo reemplaza.
+        /// </summary>
+        public static void ReemplazarArchivos<T>(IEnumerable<object> archivos, string llave, object codigo) where T : new()
+        {
+            var contenido = typeof(T).GetProperty("Archivo");
+            var nombre = typeof(T).GetProperty("ArchivoNombre");
+            var filas = (archivos ?? Enumerable.Empty<object>()).Select(Copiar<T>).Where(f => contenido.GetValue(f) != null).ToList();
+            Ejecutar("DELETE FROM " + typeof(T).Name.ToLower() + " WHERE " + llave.ToLower() + " = @p0 AND archivonombre = ANY(@p1)",
+                codigo, filas.Select(f => (string)nombre.GetValue(f)).ToArray());
+            InsertarArchivos<T>(filas, llave, codigo);
         }
 
         /// <summary>Una entidad nueva con los valores de las propiedades del mismo nombre del DTO.</summary>
