@@ -32,6 +32,8 @@ namespace MIR
         [WebMethod]
         public static string Guardar(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -55,6 +57,8 @@ namespace MIR
         [WebMethod]
         public static string GuardarConsultaPublica(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -78,6 +82,8 @@ namespace MIR
         [WebMethod]
         public static string GuardarFechaDof(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -113,6 +119,8 @@ namespace MIR
         [WebMethod]
         public static string AIRValidado(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             // Estas lineas son para validar que la Dependencia que ejecuta la acción tiene permisos de realizar la acción.
             string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
             short _UsuarioActual = 0;
@@ -123,10 +131,12 @@ namespace MIR
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
+            // El trámite y el usuario actual que se revisan son los del AIR guardado, no los que manda el cliente.
+            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite, UsuarioActual = x.UsuarioActual }) ?? item;
 
-            if (item.TipoTramite == (short)TipoTramite.Ordinario)
+            if (guardado.TipoTramite == (short)TipoTramite.Ordinario)
             {
-                short usuarioactual = item.UsuarioActual;
+                short usuarioactual = guardado.UsuarioActual;
                 switch (usuarioactual)
                 {
                     case (short)UsuarioActual.Titular:
@@ -192,6 +202,8 @@ namespace MIR
         [WebMethod]
         public static string AIRProcesoDictamen(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
             Usuarios _usbl = new Usuarios();
             Dependencias _depbl = new Dependencias();
@@ -200,8 +212,10 @@ namespace MIR
             Int16 UsuarioLoIngueado = _usbl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(UsuarioLoIngueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
+            // El trámite que se revisa es el del AIR guardado, no el que manda el cliente.
+            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite }) ?? item;
 
-            if (Dependencialogueada != null && item.TipoTramite != (int)TipoTramite.Ordinario)
+            if (Dependencialogueada != null && guardado.TipoTramite != (int)TipoTramite.Ordinario)
                 return JsonConvert.SerializeObject(new { msj = "Solo Titular y UMAR tienen permiso de realizar esta acción" });
 
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(UsuarioLoIngueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
@@ -261,6 +275,8 @@ namespace MIR
         [WebMethod]
         public static string AIRRechazado(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -316,6 +332,8 @@ namespace MIR
         [WebMethod]
         public static string AIRValidacion(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             // Estas lineas son para validar que la Dependencia que ejecuta la acción tiene permisos de realizar la acción.
             string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
             short _UsuarioActual = 0;
@@ -327,10 +345,12 @@ namespace MIR
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
+            // El trámite y el usuario actual que se revisan son los del AIR guardado, no los que manda el cliente.
+            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite, UsuarioActual = x.UsuarioActual }) ?? item;
 
-            if (item.TipoTramite == (int)TipoTramite.Ordinario)
+            if (guardado.TipoTramite == (int)TipoTramite.Ordinario)
             {
-                short usuarioactual = item.UsuarioActual;
+                short usuarioactual = guardado.UsuarioActual;
                 switch (usuarioactual)
                 {
                     case (short)UsuarioActual.Dependencia:
@@ -454,6 +474,8 @@ namespace MIR
         [WebMethod]
         public static string AIRProceso(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -478,6 +500,8 @@ namespace MIR
         [WebMethod]
         public static string AIRInformacion(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -529,6 +553,8 @@ namespace MIR
         [WebMethod]
         public static string AIRConcluido(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             int result = 0;
             AIRS srv = new AIRS();
@@ -553,6 +579,8 @@ namespace MIR
         [WebMethod]
         public static string GuardarComentario(ComentarioAIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             string message = string.Empty;
             ComentariosAIR srv = new ComentariosAIR();
 
@@ -597,7 +625,8 @@ namespace MIR
                 {
                     foreach (string rutaArchivo in Directory.GetFiles(dirBase))
                     {
-                        item.ArchivoDictamenParcial = File.ReadAllBytes(rutaArchivo);
+                        if (Path.GetFileName(rutaArchivo) == item.ArchivoNombreDictamenParcial)
+                            item.ArchivoDictamenParcial = File.ReadAllBytes(rutaArchivo);
                     }
                 }
             }
@@ -644,7 +673,8 @@ namespace MIR
                 {
                     foreach (string rutaArchivo in Directory.GetFiles(dirBase))
                     {
-                        item.ArchivoDictamenFinal = File.ReadAllBytes(rutaArchivo);
+                        if (Path.GetFileName(rutaArchivo) == item.ArchivoNombreDictamenFinal)
+                            item.ArchivoDictamenFinal = File.ReadAllBytes(rutaArchivo);
                     }
                 }
             }
@@ -691,7 +721,8 @@ namespace MIR
                 {
                     foreach (string rutaArchivo in Directory.GetFiles(dirBase))
                     {
-                        item.ArchivoConstanciaPublicidad = File.ReadAllBytes(rutaArchivo);
+                        if (Path.GetFileName(rutaArchivo) == item.ArchivoNombreConstanciaPublicidad)
+                            item.ArchivoConstanciaPublicidad = File.ReadAllBytes(rutaArchivo);
                     }
                 }
             }

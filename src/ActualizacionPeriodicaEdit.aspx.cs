@@ -21,6 +21,8 @@ namespace MIR
         [WebMethod]
         public static string ActualizarEstatus(ActualizacionPeriodicaDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Resultado = "La sesión expiró, intente de nuevo" });
             String Resultado = String.Empty;
 
             var dal = new BL.ActualizacionPeriodicas();
@@ -109,6 +111,8 @@ namespace MIR
         [WebMethod]
         public static string ActualizarAirActualizacionPeriodica(AIRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Resultado = "La sesión expiró, intente de nuevo" });
             String Resultado = String.Empty;
 
             var dal = new BL.ActualizacionPeriodicas();

@@ -30,6 +30,8 @@ namespace MIR
         [WebMethod]
         public static string ActualizarEstatus(AnteproyectoDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             BL.Anteproyectos blAnteproyecto = new BL.Anteproyectos();
             try

@@ -21,6 +21,8 @@ namespace MIR
         [WebMethod]
         public static string Guardar(CargoDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             BL.Cargos blCargo = new BL.Cargos();
             try

@@ -32,6 +32,8 @@ namespace MIR
         [WebMethod]
         public static string Guardar(AnteproyectoComentarioDTO item, string token, List<string>[] listFiles)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject("La sesión expiró, intente de nuevo");
             HttpContext httpContext = HttpContext.Current;
             BL.ComentariosAIR blComentario = new BL.ComentariosAIR();
             List<AnteproyectoComentarioDTO> archivos = new List<AnteproyectoComentarioDTO>();
@@ -53,10 +55,11 @@ namespace MIR
                     foreach (string fullFileName in Directory.GetFiles(temporalPath))
                     {
                         String fileName = Path.GetFileName(fullFileName);
-                        archivos.First(x => x.NombreArchivo == fileName);
+                        if (archivos.Any(x => x.NombreArchivo == fileName))
+                        {
                             item.Archivo = File.ReadAllBytes(fullFileName);
                             item.NombreArchivo = fileName;
-                        
+                        }
                     }
                 }
             }
@@ -84,6 +87,8 @@ namespace MIR
         [WebMethod]
         public static string Actualizar(short codigoAnteproyecto, short consecutivo)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject("La sesión expiró, intente de nuevo");
             BL.ComentariosAIR blComentario = new BL.ComentariosAIR();
             string error = string.Empty;
             try

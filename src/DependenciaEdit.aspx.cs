@@ -22,6 +22,8 @@ namespace MIR
         [WebMethod]
         public static string Guardar(DependenciaDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             BL.Dependencias blDependencia = new BL.Dependencias();
             try

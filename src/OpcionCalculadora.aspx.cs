@@ -31,6 +31,8 @@ namespace MIR
         [WebMethod]
         public static string ActualizarEstatusExencion(ExencionDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             BL.Exenciones blExencion = new BL.Exenciones();
             try
@@ -54,6 +56,8 @@ namespace MIR
         [WebMethod]
         public static string DropTablas(short item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             BL.AccionRegulacionPropuestas blAccionRegulacionIndicador = new BL.AccionRegulacionPropuestas();
             try
@@ -136,6 +140,8 @@ namespace MIR
         [WebMethod]
         public static string GuardarEmergencia(EmergenciaDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             int codigoEmergencia = 0;
             BL.Emergencias blEmergencia = new BL.Emergencias();
@@ -160,6 +166,8 @@ namespace MIR
         [WebMethod]
         public static string GuardarCalculadora(CalculadoraImpactoDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
             int codigoCalculadoraImpacto = 0;
             

@@ -19,6 +19,8 @@ namespace MIR
         [System.Web.Services.WebMethod]
         public static string Guardar(DependenciaUMRDTO item)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Message = "La sesión expiró, intente de nuevo" });
             var mensaje = string.Empty;
             var bl = new BL.Dependencias();
 

@@ -64,7 +64,7 @@ namespace MIR
             UsuarioDTO usuario = new UsuarioDTO();
             List<UsuarioPermisoDTO> permisos = new List<UsuarioPermisoDTO>();
 
-            if (short.TryParse(Request.QueryString["idUsuario"].ToString(), out usuarioId))
+            if (short.TryParse(Request.QueryString["idUsuario"], out usuarioId))
             {
                 usuario = bl
                     .ObtenerPorId(usuarioId, x => new UsuarioDTO()
@@ -96,6 +96,8 @@ namespace MIR
         [System.Web.Services.WebMethod]
         public static string Guardar(List<UsuarioPermiso> permisos)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject(new { Message = "La sesión expiró, intente de nuevo" });
             var mensaje = string.Empty;
             var bl = new Usuarios();
             var datos = new Datos();
@@ -106,6 +108,7 @@ namespace MIR
             }
             catch (Exception)
             {
+                datos.Message = "Ocurrió un error, intente de nuevo";
             }
 
             return JsonConvert.SerializeObject(datos);

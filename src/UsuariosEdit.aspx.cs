@@ -21,6 +21,8 @@ namespace MIR
         [System.Web.Services.WebMethod]
         public static string Guardar(UsuarioDTO usuario)
         {
+            if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
+                return JsonConvert.SerializeObject("La sesión expiró, intente de nuevo");
             var bl = new Usuarios();
 
             string mensaje = "";

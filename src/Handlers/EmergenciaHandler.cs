@@ -123,12 +123,19 @@ namespace MIR.Handlers
             }
             if (Directory.Exists(localFile))
             {
+                var carpeta = Path.GetFullPath(localFile).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 foreach (var item in archivosEmergencia)
                 {
-                    File.WriteAllBytes(Path.Combine(localFile, item.ArchivoNombre), item.Archivo);
+                    var rutaArchivo = Path.GetFullPath(Path.Combine(localFile, item.ArchivoNombre));
+                    if (!rutaArchivo.StartsWith(carpeta, StringComparison.OrdinalIgnoreCase))
+                    {
+                        item.Archivo = null;
+                        continue;
+                    }
+                    File.WriteAllBytes(rutaArchivo, item.Archivo);
                     item.Archivo = null;
-                    obtenerFiles.Add(item.ArchivoNombre, archivosProteccion + webFile + "/" + item.ArchivoNombre);
-                    obtenerFilesTuple.Add(Tuple.Create(item.ArchivoNombre, archivosProteccion + webFile + "/" + item.ArchivoNombre), item.ArchivoNombre);
+                    obtenerFiles[item.ArchivoNombre] = archivosProteccion + webFile + "/" + item.ArchivoNombre;
+                    obtenerFilesTuple[Tuple.Create(item.ArchivoNombre, archivosProteccion + webFile + "/" + item.ArchivoNombre)] = item.ArchivoNombre;
                 }
             }
 

@@ -100,8 +100,8 @@ namespace MIR.Handlers
                     File.WriteAllBytes(rutaArchivo, item.Archivo);
 
                     item.Archivo = null;
-                    respuestaNombres.Add(item.ArchivoNombre, path + pathDirectory + "/" + item.ArchivoNombre);
-                    respuestaID.Add(Tuple.Create(item.ArchivoNombre, path + pathDirectory + "/" + item.ArchivoNombre), item.ArchivoNombre);
+                    respuestaNombres[item.ArchivoNombre] = path + pathDirectory + "/" + item.ArchivoNombre;
+                    respuestaID[Tuple.Create(item.ArchivoNombre, path + pathDirectory + "/" + item.ArchivoNombre)] = item.ArchivoNombre;
                 }
             }
 

@@ -102,12 +102,16 @@ public class AIRTests
     public async Task Valida_el_titular_de_la_dependencia_y_da_por_validado_la_UMR()
     {
         var (c, otra) = (await Nuevo(), await Nuevo());
+        // Se revisa quién tiene el AIR guardado (la Dependencia), no el usuario actual que manda el cliente.
+        Assert.Equal("", await Accion(c.Admin, "Guardar", new { Codigo = c.Air, CodigoAnteproyecto = c.Anteproyecto, TipoTramite = 1, UsuarioActual = 2, Estatus = 4 }));
         Assert.Equal("Solo Titular y UMAR tienen permiso de realizar esta acción", await Accion(c.Enlace, "AIRValidacion", c.Item(1, 2)));
+        Assert.Equal("Solo Titular y UMAR tienen permiso de realizar esta acción", await Accion(c.Enlace, "AIRValidacion", c.Item(1, 3)));
         Assert.Equal("Solo Titular de esta Dependencia y UMAR tienen permiso de realizar esta acción", await Accion(otra.Titular, "AIRValidacion", c.Item(1, 2)));
-        Assert.Equal("", await Accion(c.Titular, "AIRValidacion", c.Item(1, 2)));
+        Assert.Equal("", await Accion(c.Titular, "AIRValidacion", c.Item(1, 1)));
         var item = c.Item(1, 1);
         item["FechaDictaminar"] = Hace(5); item["FechaValidacion"] = Hace(8); item["DiasCreacionTranscurridos"] = 1; item["DiasValidacionTranscurridos"] = 1;
         Assert.Equal("Solo la UMAR tiene permiso de realizar esta acción", await Accion(c.Titular, "AIRValidado", item));
+        Assert.Equal("Solo la UMAR tiene permiso de realizar esta acción", await Accion(c.Titular, "AIRValidado", new Dictionary<string, object>(item) { ["UsuarioActual"] = 2 }));
         // La UMR (Codigo 1) es de todos: se deja la de antes.
         var antes = Mir.Sql("SELECT codigodependencia FROM dependenciaumr WHERE codigo = 1");
         async Task Umr(short dep) => Assert.Equal("", (await c.Admin.Llamar("UMR.aspx", "Guardar",
@@ -127,6 +131,7 @@ public class AIRTests
         item["FechaConsultaPublica"] = "2026-03-02";
         Assert.Equal("", await Accion(c.Enlace, "GuardarConsultaPublica", item));
         item["FechaPublicacionDOF"] = "2026-03-09";
+        Assert.Equal(Mir.Expiro, await Accion(new Mir(), "GuardarFechaDof", item));
         Assert.Equal("Solo el Enlace de esta Dependencia tiene permiso de realizar esta acción", await Accion(c.Titular, "GuardarFechaDof", item));
         Assert.Equal("", await Accion(c.Enlace, "GuardarFechaDof", item));
         Assert.Equal("2026-03-02 00:00:00|2026-03-09 00:00:00|4", Fila(c.Air, "fechaconsultapublica, fechapublicaciondof, estatus"));

@@ -89,7 +89,10 @@ public class AnteproyectosTests
     {
         var m = await Mir.Admin();
         var codigo = await NuevoAnteproyecto(m);
-        Assert.Equal("", (await Guardar(m, "ComentarioEdit.aspx", new { CodigoAnteproyecto = codigo, Remitente = "Ana", Comentarios = "Uno" }, "c.txt")).GetString());
+        // En la carpeta hay otro archivo que la lista no nombra: se guarda sólo c.txt.
+        var (token, _) = await Subir(m, "c.txt", "otro.txt");
+        var item = new { CodigoAnteproyecto = codigo, Remitente = "Ana", Comentarios = "Uno" };
+        Assert.Equal("", (await m.Llamar("ComentarioEdit.aspx", "Guardar", new { item, token, listFiles = new[] { new[] { "c.txt" } } })).GetString());
         Assert.Equal("", (await Guardar(m, "ComentarioEdit.aspx", new { CodigoAnteproyecto = codigo, Remitente = "Beto", Comentarios = "Dos" })).GetString());
         Assert.Equal("El remitente es obligatorio",
             (await Guardar(m, "ComentarioEdit.aspx", new { CodigoAnteproyecto = codigo, Remitente = "", Comentarios = "Tres" })).GetString());

@@ -60,6 +60,8 @@ public class CatalogosTests
         var (titular, enlace) = (await m.NuevoUsuario(), await m.NuevoUsuario());
         var nombre = Nombre("Dependencia");
         var item = new { Codigo = 0, Nombre = nombre, CodigoSecretaria = s1, CodigoUsuarioTitular = titular.Codigo, CodigoUsuarioEnlace = enlace.Codigo };
+        Assert.Equal(Mir.Expiro, (await new Mir().Llamar("DependenciaEdit.aspx", "Guardar", new { item })).GetProperty("Mensaje").GetString());
+        Assert.Equal("", Mir.Sql("SELECT codigo FROM dependencia WHERE nombre = :'v0'", nombre));
         Assert.Equal("", (await m.Llamar("DependenciaEdit.aspx", "Guardar", new { item })).GetProperty("Mensaje").GetString());
         var d = await Dependencia(m, "ObtenerDependencias", null, nombre);
         Assert.Equal(secretaria, d.GetProperty("Secretaria").GetString());

@@ -83,7 +83,12 @@ public class CuestionariosTests
         Assert.Equal(["a.txt", "b.txt"], ligas.Keys.Order());
         Assert.Equal("doc b.txt", await m.Http.GetStringAsync(ligas["b.txt"]));
         Assert.Equal("Otra", (await Exencion(m, otra.GetProperty("Codigo"))).GetProperty("valores").GetProperty("pregunta1").GetString());
+        // Dos documentos guardados con el mismo nombre: el handler contesta con uno.
+        Mir.Sql("INSERT INTO archivoexencion (codigoexencion, archivonombre, archivo) VALUES (:'v0', 'b.txt', 'otro')", codigo.ToString());
+        Assert.Equal(2, (await Exencion(m, codigo)).GetProperty("rutasArchivos").GetArrayLength());
 
+        Assert.Equal(Mir.Expiro, Mensaje(await new Mir().Llamar(Calc, "ActualizarEstatusExencion", new { item = new { Codigo = codigo, autorizado = true } })));
+        Assert.False((await Exencion(m, codigo)).GetProperty("valores").GetProperty("autorizado").GetBoolean());
         Assert.Equal("", Mensaje(await m.Llamar(Calc, "ActualizarEstatusExencion", new { item = new { Codigo = codigo, autorizado = true } })));
         Assert.True((await Exencion(m, codigo)).GetProperty("valores").GetProperty("autorizado").GetBoolean());
         Assert.Equal("La exención no existe", Mensaje(await m.Llamar(Calc, "ActualizarEstatusExencion", new { item = new { Codigo = 0, autorizado = true } })));
@@ -103,6 +108,9 @@ public class CuestionariosTests
             Assert.Equal("P" + sector + "|" + sector, d.GetProperty("pregunta1").GetString() + "|" + d.GetProperty("Sector"));
         }
         Assert.Equal("Seleccione el sector", Mensaje(await m.Llamar(Calc, "GuardarEmergencia", new { item = new { pregunta1 = "P" } })));
+        var anonima = Unico("Sin sesión");
+        Assert.Equal(Mir.Expiro, Mensaje(await new Mir().Llamar(Calc, "GuardarEmergencia", new { item = new { pregunta1 = anonima, Sector = 1 } })));
+        Assert.Equal("", Mir.Sql("SELECT codigo FROM emergencia WHERE pregunta1 = :'v0'", anonima));
     }
 
     static async Task<JsonElement[]> Acciones(Mir m, string lista, int id) =>
@@ -131,7 +139,8 @@ public class CuestionariosTests
         Assert.Equal(["Crear|T1|10 días", "Quitar|T2|10 días"], filas.Select(f => f.GetProperty("Accion") + "|" + f.GetProperty("NombredelTramite") + "|" + f.GetProperty("Plazo")));
         Assert.All(filas, f => Assert.Equal(codigo, f.GetProperty(llave).GetInt32()));
 
-        // DropTablas (en la calculadora) quita la acción que nombra.
+        // DropTablas (en la calculadora) quita la acción que nombra; sin sesión, ninguna.
+        Assert.Equal(Mir.Expiro, Mensaje(await new Mir().Llamar(Calc, "DropTablas", new { item = filas[0].GetProperty("Codigo") })));
         Assert.Equal("", Mensaje(await m.Llamar(Calc, "DropTablas", new { item = filas[0].GetProperty("Codigo") })));
         Assert.Equal(["T2"], (await Acciones(m, lista, codigo)).Select(f => f.GetProperty("NombredelTramite").GetString()));
         Assert.Equal("La acción no existe", Mensaje(await m.Llamar(Calc, "DropTablas", new { item = filas[0].GetProperty("Codigo") })));
@@ -146,6 +155,9 @@ public class CuestionariosTests
         var r = await Guardar(m, "CuestionarioEmergencia.aspx", "Guardar", new { CodigoAnteproyecto = ap, pregunta1 = "Uno", pregunta13 = "Trece", pregunta27 = "Veintisiete" }, "a.txt", "b.txt");
         var codigo = r.GetProperty("Codigo").GetInt32();
         Assert.Equal(codigo, (await m.Handler("EmergenciaHandler", "ObtenerIdEmergencia", new { id = ap })).GetProperty("data").GetInt32());
+        // Un nombre guardado que sale de la carpeta no se escribe; uno repetido no rompe la respuesta.
+        var fuera = Guid.NewGuid().ToString("N") + ".txt";
+        Mir.Sql("INSERT INTO archivoemergencia (codigorespuestaemergencia, archivonombre, archivo) VALUES (:'v0', :'v1', 'x'), (:'v0', 'a.txt', 'doc a.txt')", codigo.ToString(), "../" + fuera);
 
         var x = await m.Handler("EmergenciaHandler", "ObtenerRespuestasEmergencia", new { id = ap });
         var d = x.GetProperty("couchDatos");
@@ -153,5 +165,6 @@ public class CuestionariosTests
         var ligas = x.GetProperty("files").EnumerateArray().ToDictionary(a => a.GetProperty("key").GetString(), a => a.GetProperty("value").GetString());
         Assert.Equal(["a.txt", "b.txt"], ligas.Keys.Order());
         Assert.Equal("doc a.txt", await m.Http.GetStringAsync(ligas["a.txt"]));
+        Assert.False(File.Exists(Path.Combine(Mir.Sitio, "DocumentosTMP", fuera)));
     }
 }

@@ -13,6 +13,7 @@ public class Mir
     public static readonly Uri Url = new(Environment.GetEnvironmentVariable("MIR_URL") ?? "http://127.0.0.1:8080/");
     /// <summary>La carpeta src/ del repositorio, donde el sitio guarda DocumentosTMP.</summary>
     public static readonly string Sitio = Raiz();
+    public const string Expiro = "La sesión expiró, intente de nuevo";
     public readonly HttpClient Http = new(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = Url };
 
     public static async Task<Mir> Admin()

@@ -66,9 +66,11 @@ public class UsuariosTests
         Assert.Equal("", await m.Destino("SecretariaList.aspx"));
         Assert.EndsWith("default.aspx", await m.Destino("CargoList.aspx"));
 
-        // Guardar otra vez reemplaza los permisos anteriores.
+        // Guardar otra vez reemplaza los permisos anteriores; un menú que no existe da un mensaje.
         await admin.Llamar("UsuarioPermisosEditar.aspx", "Guardar", new { permisos = new[] { P(car, true, false) } });
         Assert.Equal("", await m.Destino("CargoList.aspx"));
         Assert.EndsWith("default.aspx", await m.Destino("SecretariaList.aspx"));
+        Assert.Equal("Ocurrió un error, intente de nuevo", (await admin.Llamar("UsuarioPermisosEditar.aspx", "Guardar",
+            new { permisos = new[] { P(car, true, false), P(short.MaxValue, true, false) } })).GetProperty("Message").GetString());
     }
 }
