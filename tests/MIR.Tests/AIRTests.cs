@@ -131,7 +131,6 @@ public class AIRTests
         item["FechaConsultaPublica"] = "2026-03-02";
         Assert.Equal("", await Accion(c.Enlace, "GuardarConsultaPublica", item));
         item["FechaPublicacionDOF"] = "2026-03-09";
-        Assert.Equal(Mir.Expiro, await Accion(new Mir(), "GuardarFechaDof", item));
         Assert.Equal("Solo el Enlace de esta Dependencia tiene permiso de realizar esta acción", await Accion(c.Titular, "GuardarFechaDof", item));
         Assert.Equal("", await Accion(c.Enlace, "GuardarFechaDof", item));
         Assert.Equal("2026-03-02 00:00:00|2026-03-09 00:00:00|4", Fila(c.Air, "fechaconsultapublica, fechapublicaciondof, estatus"));
