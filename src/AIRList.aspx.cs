@@ -89,7 +89,7 @@ namespace MIR
             AIRS srv = new AIRS();
 
             // Estas lineas son para validar que la Dependencia que ejecuta la acción tiene permisos de realizar la acción.
-            string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
+            string cve = System.Web.HttpContext.Current.Session[SessionAdmin.SessionName].ToString();
             Usuarios _usuariobl = new Usuarios();
             Dependencias _depbl = new Dependencias();
             Int16 _UsuarioActual = _usuariobl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
@@ -122,7 +122,7 @@ namespace MIR
             if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             // Estas lineas son para validar que la Dependencia que ejecuta la acción tiene permisos de realizar la acción.
-            string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
+            string cve = System.Web.HttpContext.Current.Session[SessionAdmin.SessionName].ToString();
             short _UsuarioActual = 0;
             Usuarios _usuariobl = new Usuarios();
             Dependencias _depbl = new Dependencias();
@@ -204,7 +204,7 @@ namespace MIR
         {
             if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
-            string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
+            string cve = System.Web.HttpContext.Current.Session[SessionAdmin.SessionName].ToString();
             Usuarios _usbl = new Usuarios();
             Dependencias _depbl = new Dependencias();
             Anteproyectos _atpbl = new Anteproyectos();
@@ -335,7 +335,7 @@ namespace MIR
             if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
             // Estas lineas son para validar que la Dependencia que ejecuta la acción tiene permisos de realizar la acción.
-            string cve = System.Web.HttpContext.Current.Session["MIRSession"].ToString();
+            string cve = System.Web.HttpContext.Current.Session[SessionAdmin.SessionName].ToString();
             short _UsuarioActual = 0;
             Usuarios _usbl = new Usuarios();
             Dependencias _depbl = new Dependencias();
