@@ -102,7 +102,7 @@ namespace MIR
 
             try
             {
-                srv.GuardarfechaDof(item);
+                srv.GuardarFechaDof(item);
             }
             catch (AIRException ex)
             {
@@ -209,16 +209,16 @@ namespace MIR
             Dependencias _depbl = new Dependencias();
             Anteproyectos _atpbl = new Anteproyectos();
 
-            Int16 UsuarioLoIngueado = _usbl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
+            Int16 UsuarioLogueado = _usbl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
-            DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(UsuarioLoIngueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
+            DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(UsuarioLogueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             // El trámite que se revisa es el del AIR guardado, no el que manda el cliente.
             AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite }) ?? item;
 
             if (Dependencialogueada != null && guardado.TipoTramite != (int)TipoTramite.Ordinario)
                 return JsonConvert.SerializeObject(new { msj = "Solo Titular y UMAR tienen permiso de realizar esta acción" });
 
-            DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(UsuarioLoIngueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
+            DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(UsuarioLogueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
 
             if (DependenciaTitular != null)
             {

@@ -36,10 +36,10 @@ namespace MIR
             { return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" }); }
             var request = httpContext.Request;
             string error = string.Empty;
-            BL.AccionRegulacionPropuestas blAccionRegulacionIndicador = new BL.AccionRegulacionPropuestas();
+            BL.AccionRegulacionPropuestas blAccionRegulacionPropuesta = new BL.AccionRegulacionPropuestas();
             try
             { 
-                blAccionRegulacionIndicador.Guardar(item);  
+                blAccionRegulacionPropuesta.Guardar(item);  
             }
              catch (RespuestaImpactoException dex)
             {

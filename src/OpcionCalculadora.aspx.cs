@@ -59,10 +59,10 @@ namespace MIR
             if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             string error = string.Empty;
-            BL.AccionRegulacionPropuestas blAccionRegulacionIndicador = new BL.AccionRegulacionPropuestas();
+            BL.AccionRegulacionPropuestas blAccionRegulacionPropuesta = new BL.AccionRegulacionPropuestas();
             try
             {
-                blAccionRegulacionIndicador.DropTablas(item);
+                blAccionRegulacionPropuesta.DropTablas(item);
             }
             catch (AIRException dex)
             {
@@ -106,10 +106,10 @@ namespace MIR
                     foreach (string fullFileName in Directory.GetFiles(temporalPath))
                     {
                         String fileName = Path.GetFileName(fullFileName);
-                        ArchivoExencionDTO ExencionArchivo = archivos.FirstOrDefault(x => x.ArchivoNombre == fileName);
-                        if (ExencionArchivo != null)
+                        ArchivoExencionDTO exencionArchivo = archivos.FirstOrDefault(x => x.ArchivoNombre == fileName);
+                        if (exencionArchivo != null)
                         {
-                            ExencionArchivo.Archivo = File.ReadAllBytes(fullFileName);
+                            exencionArchivo.Archivo = File.ReadAllBytes(fullFileName);
                         }
                     }
                 }

@@ -33,16 +33,16 @@ namespace MIR
             
             var referrer = Request.UrlReferrer;
             var url = string.Empty;
-            var tempPaath = Request.CurrentExecutionFilePath.Split('/');
-            var pagina = tempPaath[tempPaath.Length - 1];
+            var tempPath = Request.CurrentExecutionFilePath.Split('/');
+            var pagina = tempPath[tempPath.Length - 1];
 
             url = FormsAuthentication.DefaultUrl;
 
-            tempPaath = FormsAuthentication.LoginUrl.Split('/');
+            tempPath = FormsAuthentication.LoginUrl.Split('/');
             var tempDefaultUrl = FormsAuthentication.DefaultUrl.Split('/');
 
 
-            if (pagina.ToUpper() != tempPaath[tempPaath.Length - 1].ToUpper() &&
+            if (pagina.ToUpper() != tempPath[tempPath.Length - 1].ToUpper() &&
                 pagina.ToUpper() != tempDefaultUrl[tempDefaultUrl.Length - 1].ToUpper())
             {
                 var bl = new UsuariosPermisos();

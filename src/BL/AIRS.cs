@@ -44,7 +44,7 @@ namespace BL
             Actualizar(Datos.Copiar<AIR>(item), "FechaConsultaPublica");
         }
 
-        public void GuardarfechaDof(AIRDTO item)
+        public void GuardarFechaDof(AIRDTO item)
         {
             if (item.FechaPublicacionDOF == null)
                 throw new AIRException("Indique la fecha de publicación en el DOF");

@@ -64,7 +64,7 @@ namespace MIR.Handlers
                 short.TryParse(request["args[CodigoCuestionario]"], out CodigoCuestionario);
 
                 // 1. create instance of BL class
-                AccionRegulacionPropuestas objhandler = new AccionRegulacionPropuestas();
+                AccionRegulacionPropuestas bl = new AccionRegulacionPropuestas();
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
@@ -75,7 +75,7 @@ namespace MIR.Handlers
                 // The projection is handed to the BL filter so only these columns are built;
                 // ToList runs the query here, before any output is written, so a query failure
                 // leaves the response unwritten.
-                parentRecords = objhandler.FilterAltoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterAltoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,
@@ -144,7 +144,7 @@ namespace MIR.Handlers
                 short.TryParse(request["args[CodigoCuestionario]"], out CodigoCuestionario);
 
                 // 1. create instance of BL class
-                AccionRegulacionPropuestas objhandler = new AccionRegulacionPropuestas();
+                AccionRegulacionPropuestas bl = new AccionRegulacionPropuestas();
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
@@ -152,7 +152,7 @@ namespace MIR.Handlers
                 short tipotramites = TipoTramite;
                 short cuestionario = CodigoCuestionario;
 
-                parentRecords = objhandler.FilterModeradoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterModeradoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,
@@ -219,7 +219,7 @@ namespace MIR.Handlers
                 short.TryParse(request["args[CodigoCuestionario]"], out CodigoCuestionario);
 
                 // 1. create instance of BL class
-                AccionRegulacionPropuestas objhandler = new AccionRegulacionPropuestas();
+                AccionRegulacionPropuestas bl = new AccionRegulacionPropuestas();
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
@@ -227,7 +227,7 @@ namespace MIR.Handlers
                 short tipotramites = TipoTramite;
                 short cuestionario = CodigoCuestionario;
 
-                parentRecords = objhandler.FilterEmergencia(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterEmergencia(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,

@@ -110,9 +110,9 @@ namespace MIR.Handlers
             var obtenerFiles = new Dictionary<string, string>();
             var obtenerFilesTuple = new Dictionary<Tuple<string, string>, string>();
             String host = context.Request.Url.GetLeftPart(UriPartial.Authority);
-            var archivosProteccion = host + context.Request.ApplicationPath;
-            if (archivosProteccion.Substring(archivosProteccion.Length - 1) != "/")
-                archivosProteccion = archivosProteccion + "/";
+            var urlBase = host + context.Request.ApplicationPath;
+            if (urlBase.Substring(urlBase.Length - 1) != "/")
+                urlBase = urlBase + "/";
 
             var webFile = "DocumentosTMP/" + respuestaEmergenciaID;
 
@@ -134,8 +134,8 @@ namespace MIR.Handlers
                     }
                     File.WriteAllBytes(rutaArchivo, item.Archivo);
                     item.Archivo = null;
-                    obtenerFiles[item.ArchivoNombre] = archivosProteccion + webFile + "/" + item.ArchivoNombre;
-                    obtenerFilesTuple[Tuple.Create(item.ArchivoNombre, archivosProteccion + webFile + "/" + item.ArchivoNombre)] = item.ArchivoNombre;
+                    obtenerFiles[item.ArchivoNombre] = urlBase + webFile + "/" + item.ArchivoNombre;
+                    obtenerFilesTuple[Tuple.Create(item.ArchivoNombre, urlBase + webFile + "/" + item.ArchivoNombre)] = item.ArchivoNombre;
                 }
             }
 

@@ -32,7 +32,7 @@ namespace MIR.Handlers
 
             byte id;
             ExencionDTO exencion = new ExencionDTO();
-            List<ArchivoExencionDTO> arhcivos = new List<ArchivoExencionDTO>();
+            List<ArchivoExencionDTO> archivos = new List<ArchivoExencionDTO>();
 
             if (byte.TryParse(request["args[id]"], out id))
             {
@@ -53,15 +53,15 @@ namespace MIR.Handlers
                     exencion = new ExencionDTO();
                 }
 
-                arhcivos = nBLArchivoExencion.ObtenerMultiplesPorID(id, x => new ArchivoExencionDTO
+                archivos = nBLArchivoExencion.ObtenerMultiplesPorID(id, x => new ArchivoExencionDTO
                 {
                     Archivo = x.Archivo,
                     ArchivoNombre = x.ArchivoNombre,
                 });
 
-                if (arhcivos == null)
+                if (archivos == null)
                 {
-                    arhcivos = new List<ArchivoExencionDTO>();
+                    archivos = new List<ArchivoExencionDTO>();
                 }
             }
 
@@ -78,7 +78,7 @@ namespace MIR.Handlers
             var pathDirectory = "DocumentosTMP/" + id.ToString();
             var pathTemp = HttpContext.Current.Server.MapPath("~/" + pathDirectory);
 
-            if (arhcivos.Count() > 0 && !Directory.Exists(pathTemp))
+            if (archivos.Count() > 0 && !Directory.Exists(pathTemp))
             {
                 Directory.CreateDirectory(pathTemp);
             }
@@ -87,7 +87,7 @@ namespace MIR.Handlers
             {
                 var directorioTemp = Path.GetFullPath(pathTemp).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
-                foreach (ArchivoExencionDTO item in arhcivos)
+                foreach (ArchivoExencionDTO item in archivos)
                 {
                     var rutaArchivo = Path.GetFullPath(Path.Combine(pathTemp, item.ArchivoNombre));
 
@@ -110,7 +110,7 @@ namespace MIR.Handlers
             {
                 rutasArchivos = respuestaNombres.Select(x => new { nombre = x.Key, url = x.Value }),
                 rutasArchivosLinks = respuestaID.Select(x => new { nombre = x.Key.Item1, url = x.Key.Item2, value = x.Value }),
-                archivos = arhcivos,
+                archivos = archivos,
                 valores = new
                 {
                     codigo = exencion.Codigo,

@@ -36,18 +36,18 @@ namespace MIR.Handlers
 
         private void ObtenerSecretaria(HttpContext context)
         {
-            var ctx = context.Request;
+            var request = context.Request;
             byte id = 0;
 
             SecretariaDTO secretaria = new SecretariaDTO();
 
             // Only codes 0 to 255 parse; a missing, non-numeric or out-of-range code skips the
             // lookup and returns empty fields.
-            if (byte.TryParse(ctx["args[id]"], out id))
+            if (byte.TryParse(request["args[id]"], out id))
             {
-                Secretarias secrtrBL = new Secretarias();
+                Secretarias secretariasBL = new Secretarias();
 
-                secretaria = secrtrBL.ObtenerPorID(id, (x) => new SecretariaDTO()
+                secretaria = secretariasBL.ObtenerPorID(id, (x) => new SecretariaDTO()
                 {
                     Codigo = x.Codigo,
                     Descripcion = x.Descripcion,
@@ -71,13 +71,13 @@ namespace MIR.Handlers
         }
         private void ObtenerSecretarias(HttpContext context)
         {
-            var ctx = context.Request;
+            var request = context.Request;
 
-            Secretarias secrtrBL = new Secretarias();
+            Secretarias secretariasBL = new Secretarias();
 
             List<SecretariaDTO> secretarias = new List<SecretariaDTO>();
             
-                secretarias = secrtrBL.Filter(x => new SecretariaDTO
+                secretarias = secretariasBL.Filter(x => new SecretariaDTO
                 {
                     Codigo = x.Codigo,
                     Nombre = x.Nombre,
