@@ -177,8 +177,7 @@ namespace MIR
 
                     item.DiasCreacionTranscurridos = item.DiasCreacionTranscurridos ?? 0;
                     item.DiasValidacionTranscurridos = item.DiasValidacionTranscurridos ?? 0;
-                    double? calculado = ((aux - (double?)item.DiasCreacionTranscurridos) -
-                                            ((double?)item.DiasValidacionTranscurridos)) + dif;
+                    double? calculado = aux - item.DiasCreacionTranscurridos - item.DiasValidacionTranscurridos + dif;
 
                     item.DiasDictamenTranscurridos = (short)calculado.Value;
                     item.DiasCuestionarioTranscurridos = 0;
@@ -253,7 +252,7 @@ namespace MIR
                     item.DiasCreacionTranscurridos = item.DiasCreacionTranscurridos ?? 0;
                     TimeSpan dtr = (System.DateTime.Now - (item.FechaValidacion.HasValue ? item.FechaValidacion.Value : System.DateTime.Now));
                     double dif = dtr.TotalHours / 24;
-                    item.DiasValidacionTranscurridos = (short)((dif - (double?)item.DiasCreacionTranscurridos)).Value;
+                    item.DiasValidacionTranscurridos = (short)(dif - item.DiasCreacionTranscurridos).Value;
                     item.DiasDictamenTranscurridos = 0;
                 }
 
@@ -291,15 +290,13 @@ namespace MIR
                     item.DiasValidacionTranscurridos = item.DiasValidacionTranscurridos ?? 0;
 
                     dtr = (System.DateTime.Now - (item.FechaDictaminar.HasValue ? item.FechaDictaminar.Value : System.DateTime.Now));
-                    double a = dtr.TotalHours / 24;
+                    double aux = dtr.TotalHours / 24;
 
                     dtr = (item.FechaDictaminar.HasValue ? item.FechaDictaminar.Value : System.DateTime.Now)
                     - (item.FechaValidacion.HasValue ? item.FechaValidacion.Value : System.DateTime.Now);
                     dif = dtr.TotalHours / 24;
 
-                    double aux = a;
-                    double? calculado = ((((aux - (double?)item.DiasCreacionTranscurridos) -
-                                            ((double?)item.DiasValidacionTranscurridos))) + dif);
+                    double? calculado = aux - item.DiasCreacionTranscurridos - item.DiasValidacionTranscurridos + dif;
 
                     item.DiasDictamenTranscurridos = (short)calculado;
                 }
@@ -310,8 +307,8 @@ namespace MIR
                     dtr = (System.DateTime.Now - (item.FechaValidacion.HasValue ? item.FechaValidacion.Value : System.DateTime.Now));
                     double d = dtr.TotalHours / 24;
 
-                    double? calculado = d - (double?)item.DiasCreacionTranscurridos;
-                    item.DiasValidacionTranscurridos = (short)((calculado)).Value;
+                    double? calculado = d - item.DiasCreacionTranscurridos;
+                    item.DiasValidacionTranscurridos = (short)calculado.Value;
                 }
                 item.Estatus = AIREstatus.Rechazado;
 
@@ -413,7 +410,7 @@ namespace MIR
                         TimeSpan d = (System.DateTime.Now - (item.FechaCreacion.HasValue ? item.FechaCreacion.Value : System.DateTime.Now));
                         double i = d.TotalHours / 24;
 
-                        double? inicial = (i - (double?)item.DiasValidacionTranscurridos);
+                        double? inicial = i - item.DiasValidacionTranscurridos;
                         item.DiasCreacionTranscurridos = (short)inicial;
                     }
                 }
@@ -436,8 +433,8 @@ namespace MIR
                             aux = System.DateTime.Now - (item.FechaCreacion.HasValue ? item.FechaCreacion.Value : System.DateTime.Now);
                             double dif1 = aux.TotalHours / 24;
 
-                            inicial2 = (dif1 - (double?)item.DiasValidacionTranscurridos);
-                            inicial = (inicial2 - (double?)item.DiasDictamenTranscurridos);
+                            inicial2 = dif1 - item.DiasValidacionTranscurridos;
+                            inicial = inicial2 - item.DiasDictamenTranscurridos;
 
                             item.DiasCreacionTranscurridos = (short)inicial;
                         }
@@ -448,8 +445,8 @@ namespace MIR
                             aux = System.DateTime.Now - (item.FechaValidacion.HasValue ? item.FechaValidacion.Value : System.DateTime.Now);
                             double dif1 = aux.TotalHours / 24;
 
-                            inicial2 = (dif1 - (double?)item.DiasCreacionTranscurridos);
-                            inicial3 = (inicial2 - (double?)item.DiasDictamenTranscurridos);
+                            inicial2 = dif1 - item.DiasCreacionTranscurridos;
+                            inicial3 = inicial2 - item.DiasDictamenTranscurridos;
 
                             item.DiasValidacionTranscurridos = (short)inicial3;
                         }
@@ -519,17 +516,15 @@ namespace MIR
                     - (item.FechaValidacion.HasValue ? item.FechaValidacion.Value : System.DateTime.Now);
                     double dif = dtr.TotalHours / 24;
 
-                    double aux = d;
-                    double? inicial = ((aux - (double?)item.DiasCreacionTranscurridos) - ((double?)item.DiasValidacionTranscurridos));
-                    double dias = dif;
-                    double? inicial2 = (inicial + dias);
+                    double? inicial = d - item.DiasCreacionTranscurridos - item.DiasValidacionTranscurridos;
+                    double? inicial2 = inicial + dif;
 
                     item.DiasDictamenTranscurridos = (short)inicial2;
                 }
                 else
                 {
                     double dias = (System.DateTime.Now - (item.FechaValidacion.Value)).TotalHours / 24;
-                    double? inicial = dias - (double?)item.DiasCreacionTranscurridos;
+                    double? inicial = dias - item.DiasCreacionTranscurridos;
 
                     item.DiasValidacionTranscurridos = (short)inicial;
                 }
@@ -608,7 +603,6 @@ namespace MIR
             if (context.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
 
-            HttpRequest request = context.Request;
             string result = string.Empty;
 
             //Directorio temporal de trabajo
@@ -656,7 +650,6 @@ namespace MIR
             if (context.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
 
-            HttpRequest request = context.Request;
             string result = string.Empty;
 
             //Directorio temporal de trabajo
@@ -704,7 +697,6 @@ namespace MIR
             if (context.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject(new { msj = "La sesión expiró, intente de nuevo" });
 
-            HttpRequest request = context.Request;
             string result = string.Empty;
 
             //Directorio temporal de trabajo

@@ -55,7 +55,6 @@ namespace MIR
             {
                 return JsonConvert.SerializeObject(new { Resultado = "La sesión expiró, intente de nuevo" });
             }
-            HttpRequest request = contexto.Request;
 
             string Mensaje = String.Empty;
 

@@ -34,10 +34,8 @@ namespace MIR
         {
             if (HttpContext.Current.Session[SessionAdmin.SessionName] == null)
                 return JsonConvert.SerializeObject("La sesión expiró, intente de nuevo");
-            HttpContext httpContext = HttpContext.Current;
             BL.ComentariosAIR blComentario = new BL.ComentariosAIR();
             List<AnteproyectoComentarioDTO> archivos = new List<AnteproyectoComentarioDTO>();
-            var request = httpContext.Request;
             string error = string.Empty;
             string carpetaTemporal = HttpContext.Current.Server.MapPath("~/DocumentosTMP/");
             string temporalPath = HttpContext.Current.Server.MapPath("~/DocumentosTMP/" + token);

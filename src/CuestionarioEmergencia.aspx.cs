@@ -34,7 +34,6 @@ namespace MIR
             HttpContext httpContext = HttpContext.Current;
             if (httpContext.Session[SessionAdmin.SessionName] == null)
             { return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" }); }
-            var request = httpContext.Request;
             string error = string.Empty;
             BL.AccionRegulacionPropuestas blAccionRegulacionPropuesta = new BL.AccionRegulacionPropuestas();
             try
@@ -63,7 +62,6 @@ namespace MIR
             if (sesionUsuario == null) 
             { return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" }); }
             string usuario = sesionUsuario.ToString();
-            var request = httpContext.Request;
             string error = string.Empty;
             string carpetaTemporal = HttpContext.Current.Server.MapPath("~/DocumentosTMP/");
             string temporalPath = HttpContext.Current.Server.MapPath("~/DocumentosTMP/" + token);

@@ -38,7 +38,6 @@ namespace MIR
                 return JsonConvert.SerializeObject(new { Mensaje = "La sesión expiró, intente de nuevo" });
             }
 
-            var request = httpContext.Request;
             string error = string.Empty;
             string carpetaTemporal = HttpContext.Current.Server.MapPath("~/DocumentosTMP/");
             string temporalPath = HttpContext.Current.Server.MapPath("~/DocumentosTMP/" + token);

@@ -43,7 +43,7 @@ namespace MIR
                 {
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        var errorMessage  = (string.Format("{0}:{1}", validationErrors.Entry.Entity.ToString(), validationError.ErrorMessage));
+                        var errorMessage = string.Format("{0}:{1}", validationErrors.Entry.Entity.ToString(), validationError.ErrorMessage);
                         // raise a new exception nesting
                         // the current instance as InnerException
                         raise = new InvalidOperationException(errorMessage, raise);

@@ -15,8 +15,6 @@ namespace MIR
         {
             base.OnLoad(e);
 
-            var Session = HttpContext.Current.Session;
-
             Response.ClearHeaders();
             Response.AddHeader("Cache-Control", "no-cache, no-store, max-age=0, must-revalidate");
             Response.AddHeader("Pragma", "no-cache");
@@ -31,7 +29,6 @@ namespace MIR
                 }
             }
             
-            var referrer = Request.UrlReferrer;
             var url = string.Empty;
             var tempPath = Request.CurrentExecutionFilePath.Split('/');
             var pagina = tempPath[tempPath.Length - 1];

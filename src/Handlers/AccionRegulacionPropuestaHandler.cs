@@ -68,14 +68,10 @@ namespace MIR.Handlers
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
-                short ide = id;
-                short tipotramites = TipoTramite;
-                short cuestionario = CodigoCuestionario;
-
                 // The projection is handed to the BL filter so only these columns are built;
                 // ToList runs the query here, before any output is written, so a query failure
                 // leaves the response unwritten.
-                parentRecords = bl.FilterAltoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterAltoImpacto(id, TipoTramite, CodigoCuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,
@@ -148,11 +144,7 @@ namespace MIR.Handlers
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
-                short ide = id;
-                short tipotramites = TipoTramite;
-                short cuestionario = CodigoCuestionario;
-
-                parentRecords = bl.FilterModeradoImpacto(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterModeradoImpacto(id, TipoTramite, CodigoCuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,
@@ -223,11 +215,7 @@ namespace MIR.Handlers
                 // 2. data object to be returned
                 List<Entities.DTO.AccionRegulacionPropuestaDTO> parentRecords = new List<Entities.DTO.AccionRegulacionPropuestaDTO>();
 
-                short ide = id;
-                short tipotramites = TipoTramite;
-                short cuestionario = CodigoCuestionario;
-
-                parentRecords = bl.FilterEmergencia(ide, tipotramites, cuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
+                parentRecords = bl.FilterEmergencia(id, TipoTramite, CodigoCuestionario, x => new Entities.DTO.AccionRegulacionPropuestaDTO()
                 {
                     Codigo = x.Codigo,
                     Accion = x.Accion,

@@ -59,8 +59,6 @@ namespace MIR.Handlers
 
         private void ObtenerCargos(HttpContext context)
         {
-            var request = context.Request;
-
             var bl = new Cargos();
 
             List<CargoDTO> cargos = new List<CargoDTO>();

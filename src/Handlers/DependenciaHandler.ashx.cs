@@ -51,7 +51,7 @@ namespace MIR.Handlers
             {
                 var dependencias = new Dependencias();
                 dependencia = dependencias.ObtenerPorID(
-                        (short)codigoDependencia,
+                        codigoDependencia,
                         x => new DependenciaDTO
                         {
                             Codigo = x.Codigo,
@@ -86,7 +86,6 @@ namespace MIR.Handlers
 
         private void ObtenerDependenciaUMR(HttpContext context)
         {
-            var request = context.Request;
             byte codigoUMR = 1;
 
             DependenciaUMRDTO dependencia = new DependenciaUMRDTO();
@@ -94,7 +93,7 @@ namespace MIR.Handlers
             // The id is always the fixed value 1; no request argument is read, so every call
             // returns the same reporting-unit link.
             dependencia = dependencias.ObtenerPorID(
-                    (short)codigoUMR,
+                    codigoUMR,
                     x => new DependenciaUMRDTO
                     {
                         Codigo = x.Codigo,
@@ -115,7 +114,6 @@ namespace MIR.Handlers
 
         private void ObtenerDependencias(HttpContext context)
         {
-            var request = context.Request;
             var dependencias = new Dependencias();
 
             var dependenciaDTO = new List<DependenciaDTO>();

@@ -98,7 +98,7 @@ namespace MIR.Handlers
                 });
                 respuestaEmergencia = respuestaEmergencia ?? new RespuestaEmergenciaDTO();
 
-                archivosEmergencia = archEmergenciaBL.ObtenerMultiplesPorID((int)respuestaEmergencia.Codigo, x => new ArchivoEmergenciaDTO
+                archivosEmergencia = archEmergenciaBL.ObtenerMultiplesPorID(respuestaEmergencia.Codigo, x => new ArchivoEmergenciaDTO
                 {
                     Archivo = x.Archivo,
                     ArchivoNombre = x.ArchivoNombre

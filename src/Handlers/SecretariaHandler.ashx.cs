@@ -71,8 +71,6 @@ namespace MIR.Handlers
         }
         private void ObtenerSecretarias(HttpContext context)
         {
-            var request = context.Request;
-
             Secretarias secretariasBL = new Secretarias();
 
             List<SecretariaDTO> secretarias = new List<SecretariaDTO>();
