@@ -1,7 +1,6 @@
 using BL;
 using Entities;
 using Entities.DTO;
-using LoggerL.Loger;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using BL;
 using Entities;
 using Entities.DTO;
 using Exceptions;
-using LoggerL.Loger;
 using MIR.Helpers;
 using Newtonsoft.Json;
 using System;

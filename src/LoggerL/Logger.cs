@@ -36,7 +36,3 @@ namespace LoggerL
         }
     }
 }
-
-namespace LoggerL.Loger
-{
-}
