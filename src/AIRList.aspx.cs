@@ -92,7 +92,7 @@ namespace MIR
             string cve = System.Web.HttpContext.Current.Session[SessionAdmin.SessionName].ToString();
             Usuarios _usuariobl = new Usuarios();
             Dependencias _depbl = new Dependencias();
-            Int16 _UsuarioActual = _usuariobl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
+            Int16 _UsuarioActual = _usuariobl.ObtenerPorUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             AIRDTO air = srv.ObtenerPorAIRID(item.Codigo, x => new AIRDTO { Anteproyecto = x.Anteproyecto });
@@ -127,7 +127,7 @@ namespace MIR
             Usuarios _usuariobl = new Usuarios();
             Dependencias _depbl = new Dependencias();
 
-            _UsuarioActual = _usuariobl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
+            _UsuarioActual = _usuariobl.ObtenerPorUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
@@ -208,7 +208,7 @@ namespace MIR
             Dependencias _depbl = new Dependencias();
             Anteproyectos _atpbl = new Anteproyectos();
 
-            Int16 UsuarioLogueado = _usbl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
+            Int16 UsuarioLogueado = _usbl.ObtenerPorUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(UsuarioLogueado, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             // El trámite que se revisa es el del AIR guardado, no el que manda el cliente.
@@ -338,7 +338,7 @@ namespace MIR
             Dependencias _depbl = new Dependencias();
             Anteproyectos _atpbl = new Anteproyectos();
 
-            _UsuarioActual = _usbl.obtenerUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
+            _UsuarioActual = _usbl.ObtenerPorUsuario(cve, x => new UsuarioDTO { Codigo = x.Codigo }).Codigo;
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });

@@ -47,11 +47,6 @@ namespace BL
             return Cargar("WHERE login = @p0", login).Select(selector).FirstOrDefault();
         }
 
-        public T obtenerUsuario<T>(string login, Func<Usuario, T> selector)
-        {
-            return ObtenerPorUsuario(login, selector);
-        }
-
         public T ObtenerPorId<T>(short codigo, Func<Usuario, T> selector)
         {
             return Cargar("WHERE codigo = @p0", codigo).Select(selector).FirstOrDefault();
