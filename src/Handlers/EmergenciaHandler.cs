@@ -66,15 +66,15 @@ namespace MIR.Handlers
         private void ObtenerRespuestasEmergencia(HttpContext context)
         {
             var request = context.Request;
-            short respuestaEmergenciaID;
+            short idAnteproyecto;
             var respuestaEmergencia = new RespuestaEmergenciaDTO();
             var archivosEmergencia = new List<ArchivoEmergenciaDTO>();
-            if (short.TryParse(request["args[id]"], out respuestaEmergenciaID))
+            if (short.TryParse(request["args[id]"], out idAnteproyecto))
             {
 
                 var respuEmergenciaBL = new BL.RespuestasEmergencia();
                 var archEmergenciaBL = new BL.ArchivoEmergencias();
-                respuestaEmergencia = respuEmergenciaBL.ObtenerPorAnteproyecto(respuestaEmergenciaID, x => new RespuestaEmergenciaDTO
+                respuestaEmergencia = respuEmergenciaBL.ObtenerPorAnteproyecto(idAnteproyecto, x => new RespuestaEmergenciaDTO
                 {
                     Codigo = x.Codigo,
                     CodigoAnteproyecto = x.CodigoAnteproyecto,
@@ -114,7 +114,7 @@ namespace MIR.Handlers
             if (urlBase.Substring(urlBase.Length - 1) != "/")
                 urlBase = urlBase + "/";
 
-            var webFile = "DocumentosTMP/" + respuestaEmergenciaID;
+            var webFile = "DocumentosTMP/" + idAnteproyecto;
 
             var localFile = HttpContext.Current.Server.MapPath(@"~/" + webFile);
             if (archivosEmergencia.Count() > 0 && !Directory.Exists(localFile))
