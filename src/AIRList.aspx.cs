@@ -131,12 +131,12 @@ namespace MIR
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
-            // El trámite y el usuario actual que se revisan son los del AIR guardado, no los que manda el cliente.
-            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite, UsuarioActual = x.UsuarioActual }) ?? item;
+            // El trámite que se revisa es el del AIR guardado, no el que manda el cliente; el usuario actual, el que manda la página, y uno que no es Titular no pasa.
+            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite }) ?? item;
 
             if (guardado.TipoTramite == (short)TipoTramite.Ordinario)
             {
-                short usuarioactual = guardado.UsuarioActual;
+                short usuarioactual = item.UsuarioActual;
                 switch (usuarioactual)
                 {
                     case (short)UsuarioActual.Titular:
@@ -154,7 +154,7 @@ namespace MIR
                         }
                         break;
                     default:
-                        break;
+                        return JsonConvert.SerializeObject(new { msj = "Solo la UMAR tiene permiso de realizar esta acción" });
                 }
             }
 
@@ -342,12 +342,12 @@ namespace MIR
 
             DependenciaDTO Dependencialogueada = _depbl.dependenciaenlace(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
             DependenciaDTO DependenciaTitular = _depbl.dependenciatitular(_UsuarioActual, x => new DependenciaDTO { Codigo = x.Codigo, DependenciaUMR = x.DependenciaUMR });
-            // El trámite y el usuario actual que se revisan son los del AIR guardado, no los que manda el cliente.
-            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite, UsuarioActual = x.UsuarioActual }) ?? item;
+            // El trámite que se revisa es el del AIR guardado, no el que manda el cliente; el usuario actual, el que manda la página, y uno que no es de UsuarioActual no pasa.
+            AIRDTO guardado = new AIRS().ObtenerPorAIRID(item.Codigo, x => new AIRDTO { TipoTramite = x.TipoTramite }) ?? item;
 
             if (guardado.TipoTramite == (int)TipoTramite.Ordinario)
             {
-                short usuarioactual = guardado.UsuarioActual;
+                short usuarioactual = item.UsuarioActual;
                 switch (usuarioactual)
                 {
                     case (short)UsuarioActual.Dependencia:
@@ -382,7 +382,7 @@ namespace MIR
                         break;
 
                     default:
-                        break;
+                        return JsonConvert.SerializeObject(new { msj = "Solo el Enlace tiene permiso de realizar esta acción" });
                 }
             }
 

@@ -102,13 +102,14 @@ public class AIRTests
     public async Task Valida_el_titular_de_la_dependencia_y_da_por_validado_la_UMR()
     {
         var (c, otra) = (await Nuevo(), await Nuevo());
-        // Se revisa quién tiene el AIR guardado (la Dependencia), no el usuario actual que manda el cliente.
-        Assert.Equal("", await Accion(c.Admin, "Guardar", new { Codigo = c.Air, CodigoAnteproyecto = c.Anteproyecto, TipoTramite = 1, UsuarioActual = 2, Estatus = 4 }));
+        Assert.Equal("", await Accion(c.Enlace, "AIRValidacion", c.Item(1, 3)));
         Assert.Equal("Solo Titular y UMAR tienen permiso de realizar esta acción", await Accion(c.Enlace, "AIRValidacion", c.Item(1, 2)));
-        Assert.Equal("Solo Titular y UMAR tienen permiso de realizar esta acción", await Accion(c.Enlace, "AIRValidacion", c.Item(1, 3)));
         Assert.Equal("Solo Titular de esta Dependencia y UMAR tienen permiso de realizar esta acción", await Accion(otra.Titular, "AIRValidacion", c.Item(1, 2)));
-        Assert.Equal("", await Accion(c.Titular, "AIRValidacion", c.Item(1, 1)));
-        var item = c.Item(1, 1);
+        var item = c.Item(1, 2);
+        item["FechaCreacion"] = Hace(9); item["FechaValidacion"] = Hace(6); item["DiasCreacionTranscurridos"] = 1; item["DiasDictamenTranscurridos"] = 1;
+        Assert.Equal("", await Accion(c.Titular, "AIRValidacion", item));
+        Assert.Equal("4|2|4|t", Fila(c.Air, "estatus, usuarioactual, diasvalidaciontranscurridos, fechadictaminar IS NOT NULL"));
+        item = c.Item(1, 1);
         item["FechaDictaminar"] = Hace(5); item["FechaValidacion"] = Hace(8); item["DiasCreacionTranscurridos"] = 1; item["DiasValidacionTranscurridos"] = 1;
         Assert.Equal("Solo la UMAR tiene permiso de realizar esta acción", await Accion(c.Titular, "AIRValidado", item));
         Assert.Equal("Solo la UMAR tiene permiso de realizar esta acción", await Accion(c.Titular, "AIRValidado", new Dictionary<string, object>(item) { ["UsuarioActual"] = 2 }));
